@@ -690,7 +690,7 @@ namespace AsrProvider
             ProcessStartInfo aliAsrStart = new ProcessStartInfo();
 
             //设置工作路径
-            aliAsrStart.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory + "AsrService\\";
+            aliAsrStart.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory + "AsrService" + Path.DirectorySeparatorChar;
             //设置exe路径
             aliAsrStart.FileName = aliAsrStart.WorkingDirectory + sAsrName + ".exe";
             //参数1:传入json参数，客户端用其中的管道名连接服务端

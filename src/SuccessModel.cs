@@ -85,8 +85,9 @@ namespace AsrProvider
         }
         public void Update(SuccessModel model)
         {
+            int times = backTimes;
             copyModel(model, this);
-            backTimes++;
+            backTimes = times + 1;
         }
         public D MapperToModel<D, S>(D d, S s)
         {

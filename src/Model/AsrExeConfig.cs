@@ -1,4 +1,3 @@
-using AsrScreenShowWpf.config;
 using AsrScreenShowWpf.Model;
 
 namespace AsrProvider.Model
