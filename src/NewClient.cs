@@ -11,6 +11,8 @@ namespace AsrProvider
     /// </summary>
     public class NewClient
     {
+        //各远程用户的线程不能同时写同一个管道
+        private static readonly object sendLocker = new object();
         private readonly string name;
         private volatile bool isStart = false;
 
@@ -35,9 +37,12 @@ namespace AsrProvider
                 var factory = new ChannelFactory<ITransferService>("AudioService.ITransferService");
                 var audio = factory.CreateChannel().getAudioByUserId(new getAudioByUserId(Id)).@return;
                 factory.Close();
-                if (isStart && !string.IsNullOrEmpty(audio))
+                lock (sendLocker)
                 {
-                    AsrNamePipe.sendExtension(new ExtensionCommand(audio, name));
+                    if (isStart && !string.IsNullOrEmpty(audio))
+                    {
+                        AsrNamePipe.sendExtension(new ExtensionCommand(audio, name));
+                    }
                 }
             }
             catch (Exception ex)

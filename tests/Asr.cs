@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Threading;
+using AsrProvider.Model;
+using CommonTools;
+using Xunit;
+
+/// <summary>
+/// What the tests through AsrNamePipe share: a program's AppDomain to run in, a folder of what is "said"
+/// for the host stand-in, its log, and waiting.
+/// </summary>
+public static class Asr
+{
+    //xunit's AppDomain under Mono has BaseDirectory without the trailing separator that a program's has
+    private static readonly AppDomain program = AppDomain.CreateDomain("program", null, new AppDomainSetup
+    {
+        ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/",
+        ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile,
+    });
+
+    public class Runner : MarshalByRefObject
+    {
+        public string Run(CrossAppDomainDelegate test)
+        {
+            try
+            {
+                test();
+                return null;
+            }
+            catch (Exception ex)
+            {
+                return ex.ToString();
+            }
+        }
+    }
+
+    public static void InProgram(CrossAppDomainDelegate test)
+    {
+        var runner = (Runner)program.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+        string error = runner.Run(test);
+        Assert.True(error == null, error);
+    }
+
+    public static readonly string HostLog = AppDomain.CurrentDomain.BaseDirectory + "AsrService/AsrPrivateCommon.log";
+
+    public static StartConfig Config(bool remote, bool ws, bool subtitle, params string[] said)
+    {
+        var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        File.WriteAllLines(Path.Combine(folder, "said.txt"), said);
+        File.Delete(HostLog);
+        return new StartConfig(new Author("app", "pub", "pri", "lic", "hw"), ClientType.AddIn,
+            new AsrExeConfig("", folder, "127.0.0.1:3336", true), new AsrFeaturesConfig(subtitle, remote, "127.0.0.1:9000", ws));
+    }
+
+    public static string Log()
+    {
+        return File.Exists(HostLog) ? File.ReadAllText(HostLog) : "";
+    }
+
+    public static void WaitFor(Func<bool> done)
+    {
+        var until = DateTime.Now.AddSeconds(20);
+        while (!done())
+        {
+            Assert.True(DateTime.Now < until, "timed out");
+            Thread.Sleep(50);
+        }
+    }
+}

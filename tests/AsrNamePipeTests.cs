@@ -1,0 +1,85 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AsrProvider;
+using AsrProvider.Model;
+using CommonTools.Provider;
+using Xunit;
+
+public class AsrNamePipeTests
+{
+    [Fact]
+    public void StartFiltersToneWordsAndForbiddenSpeakers()
+    {
+        Asr.InProgram(() =>
+        {
+            var config = Asr.Config(false, false, false, "旁听人:不该记录", "审判长:嗯现在开庭");
+            var complete = new List<string>();
+            config.setHandle(m => { if (m.StatusCode == Status.Complete) lock (complete) complete.Add(m.Name + ":" + m.CurrentWord); });
+            AsrNamePipe.setFobindenTone(new FilterWord(new[] { "嗯" }));
+            AsrNamePipe.setFobidenNames(new ArrayList { "旁听人" });
+            AsrNamePipe.start(config).Wait();
+            Asr.WaitFor(() => complete.Count == 1);
+            AsrNamePipe.stop().Wait();
+
+            Assert.Equal(new[] { "审判长:现在开庭" }, complete);
+            string record = File.ReadAllText(AsrNamePipe.asrContentPath);
+            Assert.Contains("审判长:现在开庭", record);
+            Assert.DoesNotContain("旁听人", record);
+        });
+    }
+
+    [Fact]
+    public void VolumeVoiceAndErrorReachTheirHandlers()
+    {
+        Asr.InProgram(() =>
+        {
+            var config = Asr.Config(false, false, false,
+                "{\"msgType\":\"volume\",\"value\":\"35\",\"micName\":\"原告话筒\"}",
+                "{\"msgType\":\"voiceRecongize\",\"oldName\":\"话筒1\",\"newName\":\"原告\"}",
+                "{\"msgType\":\"error\",\"errorCode\":\"-5\",\"errorMsg\":\"麦克风没有插入\"}");
+            var got = new List<string>();
+            config.setHandle(null, e => got.Add("error " + e.ErrorCode), v => got.Add("volume " + v.micName + v.value));
+            config.m_voiceHandle = v => got.Add("voice " + v.NewName);
+            AsrNamePipe.start(config).Wait();
+            Asr.WaitFor(() => got.Count == 3);
+            AsrNamePipe.stop().Wait();
+
+            Assert.Equal(new[] { "volume 原告话筒35", "voice 原告", "error -5" }, got);
+        });
+    }
+
+    [Fact]
+    public void MicNameChangeReachesTheHost()
+    {
+        Asr.InProgram(() =>
+        {
+            AsrNamePipe.start(Asr.Config(false, false, false)).Wait();
+            Asr.WaitFor(() => AsrNamePipe.sw != null && AsrNamePipe.pipeSendMsgServer.IsConnected);
+            AsrNamePipe.sendAsrChangeMicName(new ChangeMicNameCommand("设备", "新话筒", micType.right));
+            Asr.WaitFor(() => Asr.Log().Contains("\"newMicName\":\"新话筒\""));
+            AsrNamePipe.stop().Wait();
+        });
+    }
+
+    [Fact]
+    public void StopClosesTheHostAndRecordsAndUploadsThem()
+    {
+        Asr.InProgram(() =>
+        {
+            AsrNamePipe.start(Asr.Config(false, false, false, "原告:请求归还借款")).Wait();
+            Asr.WaitFor(() => File.ReadAllText(AsrNamePipe.asrContentPath).Contains("原告:请求归还借款"));
+            AsrNamePipe.stop("guid").Wait();
+
+            Assert.Contains("{\"commnadType\":0,\"data\":\"\"}", Asr.Log());
+            //the host runs under mono: look for it by its command line
+            Asr.WaitFor(() => !Directory.GetDirectories("/proc").Any(d => File.Exists(d + "/cmdline") && File.ReadAllText(d + "/cmdline").Contains("AsrPrivateCommon.exe")));
+            //a record still open for writing can't be appended to: both were closed
+            File.AppendAllText(AsrNamePipe.asrContentPath, "");
+            File.AppendAllText(AsrNamePipe.jsonContentPath, "");
+            string uploaded = Path.Combine(Upload.UploadPath, Path.GetFileName(AsrNamePipe.asrContentPath.Replace('\\', '/')));
+            Assert.Contains("原告:请求归还借款", File.ReadAllText(uploaded));
+        });
+    }
+}
