@@ -570,8 +570,15 @@ namespace AsrProvider
             {
                 if (pipe != null)
                 {
-                    pipe.Disconnect();
-                    pipe.Close();
+                    try
+                    {
+                        pipe.Disconnect();
+                    }
+                    finally
+                    {
+                        //没连上的管道也要关掉，否则等待连接的线程永远不会结束
+                        pipe.Close();
+                    }
                 }
             }
             catch (Exception ex)

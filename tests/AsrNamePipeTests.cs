@@ -9,6 +9,13 @@ using Xunit;
 
 public class AsrNamePipeTests
 {
+    //the host runs under mono: find it by its command line
+    private static int[] hosts()
+    {
+        return Directory.GetDirectories("/proc").Where(d => File.Exists(d + "/cmdline") && File.ReadAllText(d + "/cmdline").Contains("AsrPrivateCommon.exe"))
+            .Select(d => int.Parse(Path.GetFileName(d))).ToArray();
+    }
+
     [Fact]
     public void StartFiltersToneWordsAndForbiddenSpeakers()
     {
@@ -40,13 +47,15 @@ public class AsrNamePipeTests
                 "{\"msgType\":\"voiceRecongize\",\"oldName\":\"话筒1\",\"newName\":\"原告\"}",
                 "{\"msgType\":\"error\",\"errorCode\":\"-5\",\"errorMsg\":\"麦克风没有插入\"}");
             var got = new List<string>();
-            config.setHandle(null, e => got.Add("error " + e.ErrorCode), v => got.Add("volume " + v.micName + v.value));
+            var raw = new List<string>();
+            config.setHandle(null, e => got.Add("error " + e.ErrorCode), v => got.Add("volume " + v.micName + v.value), m => raw.Add(m));
             config.m_voiceHandle = v => got.Add("voice " + v.NewName);
             AsrNamePipe.start(config).Wait();
             Asr.WaitFor(() => got.Count == 3);
             AsrNamePipe.stop().Wait();
 
             Assert.Equal(new[] { "volume 原告话筒35", "voice 原告", "error -5" }, got);
+            Assert.Equal(3, raw.Count);
         });
     }
 
@@ -73,13 +82,31 @@ public class AsrNamePipeTests
             AsrNamePipe.stop("guid").Wait();
 
             Assert.Contains("{\"commnadType\":0,\"data\":\"\"}", Asr.Log());
-            //the host runs under mono: look for it by its command line
-            Asr.WaitFor(() => !Directory.GetDirectories("/proc").Any(d => File.Exists(d + "/cmdline") && File.ReadAllText(d + "/cmdline").Contains("AsrPrivateCommon.exe")));
+            Asr.WaitFor(() => hosts().Length == 0);
             //a record still open for writing can't be appended to: both were closed
             File.AppendAllText(AsrNamePipe.asrContentPath, "");
             File.AppendAllText(AsrNamePipe.jsonContentPath, "");
             string uploaded = Path.Combine(Upload.UploadPath, Path.GetFileName(AsrNamePipe.asrContentPath.Replace('\\', '/')));
             Assert.Contains("原告:请求归还借款", File.ReadAllText(uploaded));
+        });
+    }
+
+    [Fact]
+    public void HostExitingWhileStartedIsAnError()
+    {
+        Asr.InProgram(() =>
+        {
+            var config = Asr.Config(false, false, false);
+            var errors = new List<string>();
+            config.setHandle(null, e => errors.Add(e.ErrorCode));
+            AsrNamePipe.start(config).Wait();
+            Asr.WaitFor(() => hosts().Length == 1);
+            System.Diagnostics.Process.GetProcessById(hosts()[0]).Kill();
+            Asr.WaitFor(() => errors.Count == 1);
+            //the host may die before it connects to the pipes: stop must still end
+            Assert.True(AsrNamePipe.stop().Wait(20000));
+
+            Assert.Equal("-1", errors[0]);
         });
     }
 }

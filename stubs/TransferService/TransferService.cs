@@ -16,7 +16,7 @@ namespace TransferService
 
         public static ServiceHost Open(string address, string folder)
         {
-            audioFolder = folder;
+            audioFolder = Path.GetFullPath(folder);
             var host = new ServiceHost(typeof(TransferService), new Uri(address));
             host.AddServiceEndpoint(typeof(ITransferService), new BasicHttpBinding(), "");
             host.Open();
