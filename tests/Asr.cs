@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Threading;
+using AsrProvider;
 using AsrProvider.Model;
 using CommonTools;
+using CommonTools.Provider;
 using Xunit;
 
 /// <summary>
@@ -55,6 +57,14 @@ public static class Asr
     public static string Log()
     {
         return File.Exists(HostLog) ? File.ReadAllText(HostLog) : "";
+    }
+
+    /// <summary>
+    /// The .txt record as the upload stand-in got it
+    /// </summary>
+    public static string UploadedRecord()
+    {
+        return File.ReadAllText(Path.Combine(Upload.UploadPath, Path.GetFileName(AsrNamePipe.asrContentPath.Replace('\\', '/'))));
     }
 
     public static void WaitFor(Func<bool> done)

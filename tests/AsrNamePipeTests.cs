@@ -86,8 +86,7 @@ public class AsrNamePipeTests
             //a record still open for writing can't be appended to: both were closed
             File.AppendAllText(AsrNamePipe.asrContentPath, "");
             File.AppendAllText(AsrNamePipe.jsonContentPath, "");
-            string uploaded = Path.Combine(Upload.UploadPath, Path.GetFileName(AsrNamePipe.asrContentPath.Replace('\\', '/')));
-            Assert.Contains("原告:请求归还借款", File.ReadAllText(uploaded));
+            Assert.Contains("原告:请求归还借款", Asr.UploadedRecord());
         });
     }
 

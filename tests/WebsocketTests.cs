@@ -64,8 +64,7 @@ public class WebsocketTests
             Assert.Equal("证人:我看见了", got[0]);
             Assert.Equal("我看见了", (string)Newtonsoft.Json.Linq.JObject.Parse(received[0])["text"]);
             Assert.False(AsrNamePipe.pipeReceiveContentServer.IsConnected);
-            string uploaded = Path.Combine(Upload.UploadPath, Path.GetFileName(AsrNamePipe.asrContentPath.Replace('\\', '/')));
-            Assert.Contains("证人:我看见了", File.ReadAllText(uploaded));
+            Assert.Contains("证人:我看见了", Asr.UploadedRecord());
         });
     }
 
