@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using AsrProvider;
 using AsrProvider.Model;
 using CommonTools;
-using CommonTools.Provider;
 using WebSocketSharp;
 using Xunit;
 
