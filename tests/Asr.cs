@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using AsrProvider;
 using AsrProvider.Model;
@@ -33,6 +34,12 @@ public static class Asr
             {
                 return ex.ToString();
             }
+            finally
+            {
+                //a failed test leaves nothing started for the next one
+                AsrNamePipe.stop().Wait(20000);
+                WebsocketSend.Instance.StopWebsocket();
+            }
         }
     }
 
@@ -52,6 +59,28 @@ public static class Asr
         File.Delete(HostLog);
         return new StartConfig(new Author("app", "pub", "pri", "lic", "hw"), ClientType.AddIn,
             new AsrExeConfig("", folder, "127.0.0.1:3336", true), new AsrFeaturesConfig(subtitle, remote, "127.0.0.1:9000", ws));
+    }
+
+    /// <summary>
+    /// Starts and waits until messages are read: start drops what comes before its reading begins
+    /// </summary>
+    public static void StartReading(StartConfig config)
+    {
+        bool reading = false;
+        config.m_originMsg = m => reading = true;
+        AsrNamePipe.start(config).Wait();
+        WaitFor(() =>
+        {
+            AsrNamePipe.enqueOriginMsg("{\"msgType\":\"volume\"}");
+            return reading;
+        });
+    }
+
+    //the host runs under mono: find it by its command line, which holds the test's own audio folder
+    public static int[] Hosts(StartConfig config)
+    {
+        return Directory.GetDirectories("/proc").Where(d => File.Exists(d + "/cmdline") && File.ReadAllText(d + "/cmdline").Contains(config.asrExeConfig.audioPath))
+            .Select(d => int.Parse(Path.GetFileName(d))).ToArray();
     }
 
     public static string Log()

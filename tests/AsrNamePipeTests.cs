@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using AsrProvider;
 using AsrProvider.Model;
 using CommonTools.Provider;
@@ -9,13 +8,6 @@ using Xunit;
 
 public class AsrNamePipeTests
 {
-    //the host runs under mono: find it by its command line
-    private static int[] hosts()
-    {
-        return Directory.GetDirectories("/proc").Where(d => File.Exists(d + "/cmdline") && File.ReadAllText(d + "/cmdline").Contains("AsrPrivateCommon.exe"))
-            .Select(d => int.Parse(Path.GetFileName(d))).ToArray();
-    }
-
     [Fact]
     public void StartFiltersToneWordsAndForbiddenSpeakers()
     {
@@ -77,12 +69,12 @@ public class AsrNamePipeTests
     {
         Asr.InProgram(() =>
         {
-            AsrNamePipe.start(Asr.Config(false, false, false, "原告:请求归还借款")).Wait();
+            var config = Asr.Config(false, false, false, "原告:请求归还借款");
+            AsrNamePipe.start(config).Wait();
             Asr.WaitFor(() => File.ReadAllText(AsrNamePipe.asrContentPath).Contains("原告:请求归还借款"));
             AsrNamePipe.stop("guid").Wait();
 
-            Assert.Contains("{\"commnadType\":0,\"data\":\"\"}", Asr.Log());
-            Asr.WaitFor(() => hosts().Length == 0);
+            Asr.WaitFor(() => Asr.Log().Contains("{\"commnadType\":0,\"data\":\"\"}") && Asr.Hosts(config).Length == 0);
             //a record still open for writing can't be appended to: both were closed
             File.AppendAllText(AsrNamePipe.asrContentPath, "");
             File.AppendAllText(AsrNamePipe.jsonContentPath, "");
@@ -99,8 +91,8 @@ public class AsrNamePipeTests
             var errors = new List<string>();
             config.setHandle(null, e => errors.Add(e.ErrorCode));
             AsrNamePipe.start(config).Wait();
-            Asr.WaitFor(() => hosts().Length == 1);
-            System.Diagnostics.Process.GetProcessById(hosts()[0]).Kill();
+            Asr.WaitFor(() => Asr.Hosts(config).Length == 1);
+            System.Diagnostics.Process.GetProcessById(Asr.Hosts(config)[0]).Kill();
             Asr.WaitFor(() => errors.Count == 1);
             //the host may die before it connects to the pipes: stop must still end
             Assert.True(AsrNamePipe.stop().Wait(20000));

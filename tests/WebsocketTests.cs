@@ -54,15 +54,15 @@ public class WebsocketTests
             var config = Asr.Config(true, true, false);
             var got = new List<string>();
             config.setHandle(m => got.Add(m.Name + ":" + m.CurrentWord));
-            AsrNamePipe.start(config).Wait();
+            Asr.StartReading(config);
             var received = new List<string>();
             connect(received).Send("{\"msgType\":\"success\",\"code\":2300,\"name\":\"证人\",\"text\":\"我看见了\",\"status_code\":0,\"sentence_id\":1}");
             Asr.WaitFor(() => got.Count == 1 && received.Count == 1);
+            Assert.Empty(Asr.Hosts(config));
             stop();
 
             Assert.Equal("证人:我看见了", got[0]);
             Assert.Equal("我看见了", (string)Newtonsoft.Json.Linq.JObject.Parse(received[0])["text"]);
-            Assert.False(AsrNamePipe.pipeReceiveContentServer.IsConnected);
             Assert.Contains("证人:我看见了", Asr.UploadedRecord());
         });
     }
@@ -75,7 +75,7 @@ public class WebsocketTests
             var config = Asr.Config(true, true, false);
             var focus = new List<string>();
             config.m_nlpHandle = list => focus.AddRange(list.Select(a => a.focus_label + a.sentences[0].sentence));
-            AsrNamePipe.start(config).Wait();
+            Asr.StartReading(config);
             var received = new List<string>();
             connect(received).Send("{\"msgType\":\"success\",\"code\":2400,\"semantics\":[{\"focus_label\":\"借款\",\"focus_name\":\"事实\",\"sentences\":[{\"index\":1,\"role\":\"原告\",\"sentence\":\"借了五万\"}]}]}");
             Asr.WaitFor(() => focus.Count == 1 && received.Count == 1);
@@ -95,7 +95,7 @@ public class WebsocketTests
         {
             var screen = new StringWriter();
             System.Console.SetOut(System.IO.TextWriter.Synchronized(screen));
-            AsrNamePipe.start(Asr.Config(true, false, true)).Wait();
+            Asr.StartReading(Asr.Config(true, false, true));
             AsrNamePipe.enqueOriginMsg("{\"msgType\":\"success\",\"name\":\"甲\",\"text\":\"一二三四五六七八九十一二三四五六七\",\"status_code\":0,\"sentence_id\":1}");
             AsrNamePipe.enqueOriginMsg("{\"msgType\":\"success\",\"name\":\"甲\",\"text\":\"好\",\"status_code\":0,\"sentence_id\":2}");
             AsrNamePipe.enqueOriginMsg("{\"msgType\":\"success\",\"name\":\"乙\",\"text\":\"是\",\"status_code\":0,\"sentence_id\":3}");
