@@ -11,7 +11,7 @@ namespace AsrProvider
     /// </summary>
     public class NewClient
     {
-        //各远程用户的线程不能同时写同一个管道
+        //各远程用户依次取音频、写管道：同时读取服务配置或同时写同一个管道都会出错
         private static readonly object sendLocker = new object();
         private readonly string name;
         private volatile bool isStart = false;
@@ -32,22 +32,22 @@ namespace AsrProvider
 
         private void sendAudio()
         {
-            try
+            lock (sendLocker)
             {
-                var factory = new ChannelFactory<ITransferService>("AudioService.ITransferService");
-                var audio = factory.CreateChannel().getAudioByUserId(new getAudioByUserId(Id)).@return;
-                factory.Close();
-                lock (sendLocker)
+                try
                 {
+                    var factory = new ChannelFactory<ITransferService>("AudioService.ITransferService");
+                    var audio = factory.CreateChannel().getAudioByUserId(new getAudioByUserId(Id)).@return;
+                    factory.Close();
                     if (isStart && !string.IsNullOrEmpty(audio))
                     {
                         AsrNamePipe.sendExtension(new ExtensionCommand(audio, name));
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                MyLog.Log4.Log.Error("获取远程用户音频失败", Id, ex.ToString());
+                catch (Exception ex)
+                {
+                    MyLog.Log4.Log.Error("获取远程用户音频失败", Id, ex.ToString());
+                }
             }
         }
 
