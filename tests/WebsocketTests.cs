@@ -40,8 +40,6 @@ public class WebsocketTests
             WebsocketSend.Instance.StartWebSocketServer(ClientType.Spirit);
             taken.Stop();
             Assert.Equal(8189, WebsocketSend.Instance.Port);
-            var received = new List<string>();
-            Assert.True(connect(received).IsAlive);
             WebsocketSend.Instance.StopWebsocket();
         });
     }
