@@ -37,8 +37,7 @@ public static class Asr
             finally
             {
                 //a failed test leaves nothing started for the next one
-                AsrNamePipe.stop().Wait(20000);
-                WebsocketSend.Instance.StopWebsocket();
+                Stop();
             }
         }
     }
@@ -48,6 +47,12 @@ public static class Asr
         var runner = (Runner)program.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
         string error = runner.Run(test);
         Assert.True(error == null, error);
+    }
+
+    public static void Stop()
+    {
+        AsrNamePipe.stop().Wait(20000);
+        WebsocketSend.Instance.StopWebsocket();
     }
 
     public static readonly string HostLog = AppDomain.CurrentDomain.BaseDirectory + "AsrService/AsrPrivateCommon.log";

@@ -20,12 +20,6 @@ public class WebsocketTests
         return client;
     }
 
-    private static void stop()
-    {
-        AsrNamePipe.stop().Wait();
-        WebsocketSend.Instance.StopWebsocket();
-    }
-
     [Fact]
     public void PortFollowsStartByAndMovesTenLowerWhileTaken()
     {
@@ -57,7 +51,7 @@ public class WebsocketTests
             connect(received).Send("{\"msgType\":\"success\",\"code\":2300,\"name\":\"证人\",\"text\":\"我看见了\",\"status_code\":0,\"sentence_id\":1}");
             Asr.WaitFor(() => got.Count == 1 && received.Count == 1);
             Assert.Empty(Asr.Hosts(config));
-            stop();
+            Asr.Stop();
 
             Assert.Equal("证人:我看见了", got[0]);
             Assert.Equal("我看见了", (string)Newtonsoft.Json.Linq.JObject.Parse(received[0])["text"]);
@@ -77,7 +71,7 @@ public class WebsocketTests
             var received = new List<string>();
             connect(received).Send("{\"msgType\":\"success\",\"code\":2400,\"semantics\":[{\"focus_label\":\"借款\",\"focus_name\":\"事实\",\"sentences\":[{\"index\":1,\"role\":\"原告\",\"sentence\":\"借了五万\"}]}]}");
             Asr.WaitFor(() => focus.Count == 1 && received.Count == 1);
-            stop();
+            Asr.Stop();
 
             Assert.Equal("借款借了五万", focus[0]);
             var message = Newtonsoft.Json.Linq.JObject.Parse(received[0]);
@@ -128,7 +122,7 @@ public class WebsocketTests
             client.Send("{\"type\":1003,\"body\":{\"index\":1,\"role\":\"原告\",\"sentence\":\"借了五万\",\"sentence_id\":\"3\"}}");
             Asr.WaitFor(() => focus.Count == 1);
             Asr.WaitFor(() => Asr.Log().Contains("\"extensionMsg\":\"打开话筒\",\"micType\":2,\"userName\":\"法官\""));
-            stop();
+            Asr.Stop();
 
             Assert.Equal("原告:借了五万", focus[0]);
             Assert.Equal("(2026)民初1号", IniRelations.getValueBySecKey(AllSections.courtInfo_ab, AllKeys.ab_caseNo));
@@ -160,7 +154,7 @@ public class WebsocketTests
             client.Send("{\"type\":1001,\"body\":{\"caseNo\":\"2\",\"nlpModel\":\"刑事\"}}");
             client.Send("{\"type\":1004,\"body\":{\"users\":[{\"name\":\"张三\",\"id\":\"u1\"}]}}");
             Asr.WaitFor(() => handedOn("u1.wav") == 2);
-            stop();
+            Asr.Stop();
             service.Close();
 
             Assert.Equal(2, handedOn("u2.wav"));
