@@ -88,6 +88,15 @@ public static class Asr
             .Select(d => int.Parse(Path.GetFileName(d))).ToArray();
     }
 
+    /// <summary>
+    /// Starts and waits until the host is connected, so that commands reach it
+    /// </summary>
+    public static void StartWithHost(StartConfig config)
+    {
+        AsrNamePipe.start(config).Wait();
+        WaitFor(() => AsrNamePipe.sw != null && AsrNamePipe.pipeSendMsgServer.IsConnected);
+    }
+
     public static string Log()
     {
         return File.Exists(HostLog) ? File.ReadAllText(HostLog) : "";

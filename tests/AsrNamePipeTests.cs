@@ -56,8 +56,7 @@ public class AsrNamePipeTests
     {
         Asr.InProgram(() =>
         {
-            AsrNamePipe.start(Asr.Config(false, false, false)).Wait();
-            Asr.WaitFor(() => AsrNamePipe.sw != null && AsrNamePipe.pipeSendMsgServer.IsConnected);
+            Asr.StartWithHost(Asr.Config(false, false, false));
             AsrNamePipe.sendAsrChangeMicName(new ChangeMicNameCommand("设备", "新话筒", micType.right));
             Asr.WaitFor(() => Asr.Log().Contains("\"newMicName\":\"新话筒\""));
             AsrNamePipe.stop().Wait();

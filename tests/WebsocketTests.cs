@@ -114,8 +114,7 @@ public class WebsocketTests
         {
             var focus = new List<string>();
             WebsocketSend.Instance.OnShowFocus = s => focus.Add(s.role + ":" + s.sentence);
-            AsrNamePipe.start(Asr.Config(false, true, false)).Wait();
-            Asr.WaitFor(() => AsrNamePipe.sw != null && AsrNamePipe.pipeSendMsgServer.IsConnected);
+            Asr.StartWithHost(Asr.Config(false, true, false));
             var client = connect(new List<string>());
             client.Send("{\"type\":1002,\"body\":\"打开话筒\"}");
             client.Send("{\"type\":1001,\"body\":{\"caseNo\":\"(2026)民初1号\",\"nlpModel\":\"民事\"}}");
@@ -139,8 +138,7 @@ public class WebsocketTests
             File.WriteAllText(Path.Combine(audio, "u1.wav"), "");
             File.WriteAllText(Path.Combine(audio, "u2.wav"), "");
             var service = TransferService.TransferService.Open("http://127.0.0.1:8732/TransferService", audio);
-            AsrNamePipe.start(Asr.Config(false, true, false)).Wait();
-            Asr.WaitFor(() => AsrNamePipe.sw != null && AsrNamePipe.pipeSendMsgServer.IsConnected);
+            Asr.StartWithHost(Asr.Config(false, true, false));
             var client = connect(new List<string>());
             System.Func<string, int> handedOn = user => Regex.Matches(Asr.Log(), Regex.Escape(Path.Combine(audio, user) + "\",\"micType\":2,\"userName\":\"" + (user == "u1.wav" ? "张三" : "李四"))).Count;
 
