@@ -147,6 +147,8 @@ namespace AsrProvider
             }
             if (obj is string || obj.GetType().IsValueType)
                 return obj;
+            if (obj is JToken)
+                return (T)(object)(obj as JToken).DeepClone();
             object retval = Activator.CreateInstance(obj.GetType());
             FieldInfo[] fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
             foreach (FieldInfo field in fields)

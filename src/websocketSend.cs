@@ -123,6 +123,7 @@ namespace AsrProvider
 
             protected override void OnClose(CloseEventArgs e)
             {
+                newClients.ForEach(a => { a.Stop(); });
                 base.OnClose(e);
             }
 
@@ -181,6 +182,7 @@ namespace AsrProvider
             }
             catch (Exception e)
             {
+                CloseWebsocketServer();
                 MyLog.Log4.Log.Error(e.ToString());
             }
         }

@@ -42,7 +42,7 @@ public class ModelTests
         Assert.Equal("原告", model.Name);
         Assert.Equal(Status.Process, model.StatusCode);
 
-        var newer = SuccessModel.getModelByJson("{\"name\":\"原告\",\"text\":\"我请求归还\",\"status_code\":0,\"sentence_id\":3}");
+        var newer = SuccessModel.getModelByJson("{\"name\":\"原告\",\"text\":\"我请求归还\",\"semantics\":{\"focus\":[\"借款\"]},\"status_code\":0,\"sentence_id\":3}");
         Assert.True(model.HaveSame(newer));
         Assert.False(model.HaveSame(SuccessModel.getModelByJson("{\"name\":\"被告\",\"sentence_id\":3}")));
 
@@ -56,5 +56,6 @@ public class ModelTests
         copy.CurrentWord = "改";
         Assert.Equal("我请求归还", model.CurrentWord);
         Assert.Equal(3, copy.SentenceId);
+        Assert.Equal("借款", (string)copy.Semantics["focus"][0]);
     }
 }

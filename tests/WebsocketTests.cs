@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using AsrProvider;
 using AsrProvider.Model;
 using CommonTools;
@@ -152,10 +154,23 @@ public class WebsocketTests
             client.Send("{\"type\":1001,\"body\":{\"caseNo\":\"2\",\"nlpModel\":\"刑事\"}}");
             client.Send("{\"type\":1004,\"body\":{\"users\":[{\"name\":\"张三\",\"id\":\"u1\"}]}}");
             Asr.WaitFor(() => handedOn("u1.wav") == 2);
+            //a session that closes stops its clients: one still waiting for its turn hands nothing on
+            var sendLocker = typeof(NewClient).GetField("sendLocker", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            lock (sendLocker)
+            {
+                var leaving = connect(new List<string>());
+                leaving.Send("{\"type\":1004,\"body\":{\"users\":[{\"name\":\"张三\",\"id\":\"u1\"}]}}");
+                leaving.Close();
+                Thread.Sleep(500);
+            }
+            client.Send("{\"type\":1004,\"body\":{\"users\":[{\"name\":\"张三\",\"id\":\"u1\"},{\"name\":\"李四\",\"id\":\"u2\"}]}}");
+            Asr.WaitFor(() => handedOn("u2.wav") == 3);
+            lock (sendLocker) { }
+            Assert.Equal(2, handedOn("u1.wav"));
             Asr.Stop();
             service.Close();
 
-            Assert.Equal(2, handedOn("u2.wav"));
+            Assert.Equal(3, handedOn("u2.wav"));
         });
     }
 }
