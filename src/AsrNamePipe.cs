@@ -55,7 +55,7 @@ namespace AsrProvider
         private static volatile FilterWord filter = null;
 
         //用来比对上一个消息的持有者，如果是同一个人就用相同渠道，否则区分渠道
-        private static volatile string previewName = "";
+        private static volatile string previousName = "";
 
         private static volatile ConcurrentQueue<string> orignMsgQue = new ConcurrentQueue<string>();
         public static void setFobidenNames(ArrayList list)
@@ -132,9 +132,9 @@ namespace AsrProvider
                     MyLog.Log4.Log.Info("start locker in ");
                     //获取配置
                     config = config_m;
-                    waitLineQueue.SetDeuqeHandler(LineMsgHandle);
+                    waitLineQueue.SetDequeHandler(LineMsgHandle);
                     waitLineQueue.StartTick();
-                    previewName = "";
+                    previousName = "";
                     //管道生成+asr参数按队传
                     pipeReceiveContentServerName = Guid.NewGuid().ToString("N");
                     pipeSendMsgServerName = Guid.NewGuid().ToString("N");
@@ -386,7 +386,7 @@ namespace AsrProvider
                 //处理列队里的
                 Channel channel = null;
                 //假如是同一个名字的说话者，赋value 为null ，会沿用之前的加入channel，不再新建了。
-                if (previewName != model.Name)
+                if (previousName != model.Name)
                 {
                     channel = new Channel(model.Name, model.Name);
                 }
@@ -435,7 +435,7 @@ namespace AsrProvider
             {
                 config.m_successHandle(model);
             }
-            previewName = model.Name;
+            previousName = model.Name;
         }
 
         /// <summary>
@@ -694,22 +694,22 @@ namespace AsrProvider
         {
             //初始化进程信息
 
-            ProcessStartInfo aliAsrStart = new ProcessStartInfo();
+            ProcessStartInfo asrStartInfo = new ProcessStartInfo();
 
             //设置工作路径
-            aliAsrStart.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory + "AsrService" + Path.DirectorySeparatorChar;
+            asrStartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory + "AsrService" + Path.DirectorySeparatorChar;
             //设置exe路径
-            aliAsrStart.FileName = aliAsrStart.WorkingDirectory + sAsrName + ".exe";
+            asrStartInfo.FileName = asrStartInfo.WorkingDirectory + sAsrName + ".exe";
             //参数1:传入json参数，客户端用其中的管道名连接服务端
-            aliAsrStart.Arguments = string.Format("\"{0}\"", argument.toJsonStr());
+            asrStartInfo.Arguments = string.Format("\"{0}\"", argument.toJsonStr());
             //调试输出用的，debug模式 进程显示窗口，否则隐藏
             if (isDebug)
             {
-                aliAsrStart.WindowStyle = ProcessWindowStyle.Normal;
+                asrStartInfo.WindowStyle = ProcessWindowStyle.Normal;
             }
             else
             {
-                aliAsrStart.WindowStyle = ProcessWindowStyle.Hidden;
+                asrStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             }
 
             try
@@ -718,7 +718,7 @@ namespace AsrProvider
                 {
                     asrProcess.Exited -= asrProcess_Exited;
                 }
-                asrProcess = Process.Start(aliAsrStart);
+                asrProcess = Process.Start(asrStartInfo);
                 asrProcess.EnableRaisingEvents = true;//启用onexited事件
                 asrProcess.Exited += asrProcess_Exited;//进程结束事件
             }

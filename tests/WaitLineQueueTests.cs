@@ -16,7 +16,7 @@ public class WaitLineQueueTests
     {
         var queue = new WaitLineQueue();
         var got = new List<SuccessModel>();
-        queue.SetDeuqeHandler(m => { lock (got) got.Add(m); });
+        queue.SetDequeHandler(m => { lock (got) got.Add(m); });
         queue.AddAndLock(said("甲", 1, "一"), false);
         queue.AddAndLock(said("甲", 1, "一二"), false);
         queue.StartTick();
@@ -36,7 +36,7 @@ public class WaitLineQueueTests
         var queue = new WaitLineQueue();
         var got = new List<string>();
         var handedAtCallback = new List<int>();
-        queue.SetDeuqeHandler(m => { lock (got) got.Add(m.Name + m.SentenceId); });
+        queue.SetDequeHandler(m => { lock (got) got.Add(m.Name + m.SentenceId); });
         queue.AddAndLock(said("甲", 1, "一"), false);
         queue.AddAndLock(said("乙", 1, "二"), false);
         queue.AddAndLock(said("甲", 2, "三"), false);

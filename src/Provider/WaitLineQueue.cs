@@ -18,7 +18,7 @@ namespace AsrProvider.Provider
         private Action<SuccessModel> dequeHandler;
         private Timer timer;
 
-        public void SetDeuqeHandler(Action<SuccessModel> handler)
+        public void SetDequeHandler(Action<SuccessModel> handler)
         {
             dequeHandler = handler;
         }
