@@ -471,12 +471,12 @@ namespace AsrProvider
             {
                 JObject jsonObj = JObject.Parse(json);
                 var msgType = jsonObj["msgType"].ToString();
-                if (msgType != "volume")
+                if (msgType != MsgType.volume)
                 {
                     Log4.Log.Info("语音识别返回的原始结果:", json);
                 }
 
-                if (msgType == "success")
+                if (msgType == MsgType.success)
                 {
                     int code = jsonObj["code"] == null ? 2300 : jsonObj["code"].Value<int>();
                     //识别是空白，意味着无声都转录了，也是一种有效的消息
