@@ -760,8 +760,7 @@ namespace AsrProvider
                 return;
             }
             AsrCommand asrCommand = new AsrCommand(AsrCommand.code.extension, extensionCommand);
-            var str = Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand);
-            sendMsg(str);
+            sendMsg(Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand));
         }
         /// <summary>
         /// 更改正在使用的话筒
@@ -774,8 +773,7 @@ namespace AsrProvider
                 return;
             }
             AsrCommand asrCommand = new AsrCommand(AsrCommand.code.changeMicName, micCommand);
-            var str = Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand);
-            sendMsg(str);
+            sendMsg(Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand));
         }
         /// <summary>
         /// push 模式下 ，更改参数
@@ -787,8 +785,7 @@ namespace AsrProvider
                 return;
             }
             AsrCommand asrCommand = new AsrCommand(AsrCommand.code.reloadHotword, "");
-            var str = Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand);
-            sendMsg(str);
+            sendMsg(Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand));
         }
         /// <summary>
         /// 关闭时，特殊情况下发送信息
@@ -797,8 +794,7 @@ namespace AsrProvider
         {
             MyLog.Log4.Log.Warn("SendAsrCloseMsg begin");
             AsrCommand asrCommand = new AsrCommand(AsrCommand.code.close, "");
-            var str = Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand);
-            sendMsg(str);
+            sendMsg(Newtonsoft.Json.JsonConvert.SerializeObject(asrCommand));
         }
     }
 }

@@ -63,8 +63,7 @@ namespace AsrProvider
 
         public override string ToString()
         {
-            var json = JsonConvert.SerializeObject(this);
-            return json;
+            return JsonConvert.SerializeObject(this);
         }
 
         public SuccessModel()
@@ -171,8 +170,7 @@ namespace AsrProvider
 
         public SuccessModel clone()
         {
-            SuccessModel model = DeepCopy(this);
-            return model;
+            return DeepCopy(this);
         }
 
         /// <summary>

@@ -37,7 +37,6 @@ namespace AsrProvider
         {
             List<NewClient> newClients = new List<NewClient>();
             public static Action<NlpSentence> OnShowFocus;
-            private static Action<NewClient> t;
 
             protected override void OnMessage(MessageEventArgs e)
             {
@@ -229,7 +228,7 @@ namespace AsrProvider
             var word = commonWord.clone();
             int time = (int)(DateTime.Now - start).TotalMilliseconds;
             word.BeginTime = time;
-            word.EndTime = (int)time + word.EndTime - commonWord.BeginTime;
+            word.EndTime = time + word.EndTime - commonWord.BeginTime;
             if (server != null && server.IsListening)
             {
                 server.WebSocketServices.TryGetServiceHost("/", out WebSocketServiceHost host);

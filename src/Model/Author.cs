@@ -56,16 +56,14 @@ namespace AsrProvider.Model
         {
             JsonSerializerSettings config = new JsonSerializerSettings();
             config.ContractResolver = new CamelCasePropertyNamesContractResolver();
-            string str = JsonConvert.SerializeObject(this, Newtonsoft.Json.Formatting.None, config);
-            return str;
+            return JsonConvert.SerializeObject(this, Newtonsoft.Json.Formatting.None, config);
         }
 
         public static Author jsonToAuthor(string json)
         {
             JsonSerializerSettings config = new JsonSerializerSettings();
             config.ContractResolver = new CamelCasePropertyNamesContractResolver();
-            Author author = JsonConvert.DeserializeObject<Author>(json, config);
-            return author;
+            return JsonConvert.DeserializeObject<Author>(json, config);
         }
     }
 }
